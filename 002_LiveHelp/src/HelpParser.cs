@@ -19,9 +19,9 @@ namespace LiveHelp
             this.filter = filter;
             parseMode = parseSubFolders ? ParseMode.DirectoryAndDescendants : ParseMode.Directory;
             this.urlFormat = urlFormat;
-            // The trailing backslash is dropped so the path GetUrl cuts out keeps its leading
+            // The trailing separator is dropped so the path GetUrl cuts out keeps its leading
             // separator, e.g. "\help\a.htm" becomes "/help/a.htm".
-            if (rootPath.EndsWith(@"\")) rootPath = rootPath.Substring(0, rootPath.Length - 1);
+            if (rootPath.EndsWith(@"\") || rootPath.EndsWith("/")) rootPath = rootPath.Substring(0, rootPath.Length - 1);
             this.rootPath = rootPath;
         }
 
@@ -30,7 +30,7 @@ namespace LiveHelp
             path = filePath;
             parseMode = ParseMode.File;
             this.urlFormat = urlFormat;
-            if (rootPath.EndsWith(@"\")) rootPath = rootPath.Substring(0, rootPath.Length - 1);
+            if (rootPath.EndsWith(@"\") || rootPath.EndsWith("/")) rootPath = rootPath.Substring(0, rootPath.Length - 1);
             this.rootPath = rootPath;
         }
 

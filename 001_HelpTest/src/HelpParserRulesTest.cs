@@ -28,16 +28,17 @@ namespace HelpTest
         }
 
         [Test]
-        public void ParseFileKeepsNestedDivsAndStopsAtHeadingWithoutDiv()
+        public void ParseFileKeepsNestedDivsAndSkipsHeadingWithoutDiv()
         {
             string file = Write("help/a.htm",
                 "<h2 id=\"outer\">Outer</h2><div>one<div>two<div>three</div></div>four</div><div>next</div>\n" +
                 "<h3 id=\"noDiv\">No div</h3><p>text</p>\n" +
-                "<h3 id=\"later\">Later</h3><div>skipped</div>");
+                "<h3 id=\"later\">Later</h3><div>later</div>");
 
             Dictionary<string, HelpPiece> helpPieces = new HelpParser(file, "{0}", root).Parse();
 
-            Assert.AreEqual(1, helpPieces.Count);
+            CollectionAssert.AreEquivalent(new[] { "outer", "later" }, helpPieces.Keys);
+            Assert.AreEqual("<div>later</div>", helpPieces["later"].Content);
             Assert.AreEqual("<div>one<div>two<div>three</div></div>four</div>", helpPieces["outer"].Content);
         }
 

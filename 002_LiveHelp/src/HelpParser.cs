@@ -141,9 +141,8 @@ namespace LiveHelp
                     }
                     else
                     {
-                        // Parsing this file stops at the first heading without a following div, so
-                        // later headings are skipped.
-                        break;
+                        // A heading without a following div is skipped; later headings are still read.
+                        continue;
                     }
                 }
 

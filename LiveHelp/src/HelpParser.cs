@@ -89,7 +89,7 @@ namespace LiveHelp
         {
             // Matches an h2, h3 or h4 whose id attribute follows at least one whitespace after the
             // tag name; the closing tag must match the opening one.
-            Regex reg1 = new Regex(@"<(?'Tag'h[234])
+            Regex titleRegex = new Regex(@"<(?'Tag'h[234])
     \s[^>]*
     id=""(?'Id'[^""]*)""
     [^>]*>
@@ -98,7 +98,7 @@ namespace LiveHelp
             // Balancing groups push on each inner opening div and pop on each closing div, so the
             // match ends at the div closing the first one; it must start the text after the
             // heading, whitespace aside.
-            Regex reg2 = new Regex(@"^\s*<div[^>]*>                 #最外层的<div>
+            Regex contentRegex = new Regex(@"^\s*<div[^>]*>                 #最外层的<div>
   (
     (
       (?'Open'<div[^>]*>)  #碰到了<div>，在黑板上写一个Open
@@ -113,22 +113,22 @@ namespace LiveHelp
   (?(Open)(?!))            #在遇到最外层的</div>前面，判断黑板上还有没有没擦掉的Open；如果还有，则匹配失败
 </div>                     #最外层的</div>", RegexOptions.Singleline | RegexOptions.IgnorePatternWhitespace);
 
-            string str;
+            string html;
             using (StreamReader sr = new StreamReader(path))
             {
-                str = sr.ReadToEnd();
+                html = sr.ReadToEnd();
             }
 
             Dictionary<string, HelpPiece> result = new Dictionary<string, HelpPiece>();
-            if (reg1.IsMatch(str))
+            if (titleRegex.IsMatch(html))
             {
                 string pageUrl = GetUrl(path);
-                foreach (Match title in reg1.Matches(str))
+                foreach (Match title in titleRegex.Matches(html))
                 {
                     // The block is searched only in the text right after this heading, so a
                     // heading followed by anything other than a div yields no topic.
-                    string behindTitle = str.Substring(title.Index + title.Length);
-                    Match content = reg2.Match(behindTitle);
+                    string behindTitle = html.Substring(title.Index + title.Length);
+                    Match content = contentRegex.Match(behindTitle);
                     if (content.Success)
                     {
                         HelpPiece help = new HelpPiece();
